@@ -4,7 +4,7 @@ using UnityEngine;
 /// Steam variant that also supplies the localization settings used for the window title and the
 /// load notice.
 /// </summary>
-public class ChinaSteamController : SteamController, ILocalizationController
+public class ChinaSteamController : SteamController, ILocalizationController, IDlcController
 {
     private static ChinaSteamController s_instance;
 

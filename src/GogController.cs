@@ -36,6 +36,38 @@ public class GogController : MonoBehaviour, IAchievementsController, IDlcControl
         }
     }
 
+    private void Start()
+    {
+        if (s_instance != null)
+        {
+            Destroy(gameObject);
+            return;
+        }
+        s_instance = this;
+        DontDestroyOnLoad(gameObject);
+
+        try
+        {
+            GalaxyInstance.Init(CLIENT_ID, CLIENT_SECRET);
+            GalaxyInstance.User().SignInGalaxy();
+        }
+        catch (GalaxyInstance.Error e)
+        {
+            // Without Galaxy the game goes on; nothing is pumped or shut down.
+            m_Init = false;
+            Debug.LogError("GOG Galaxy not initialized: " + e.Message);
+            return;
+        }
+
+        m_RequestListener = new StatsRequestListener();
+        m_RequestListener.RequestSuccess += GrantAchievements;
+        m_StoreListener = new StatsStoreListener();
+        GalaxyInstance.ListenerRegistrar().Register(ListenerType.USER_STATS_AND_ACHIEVEMENTS_RETRIEVE, m_RequestListener);
+        GalaxyInstance.ListenerRegistrar().Register(ListenerType.STATS_AND_ACHIEVEMENTS_STORE, m_StoreListener);
+
+        m_Settings = BalanceSingleton<ServicesSettings>.instance;
+    }
+
     private void Update()
     {
         if (Debug.isDebugBuild)

@@ -16,8 +16,20 @@ public class ServicesController
     [RuntimeInitializeOnLoadMethod]
     private static void Initialize()
     {
+#if ORIGIN
+        s_controller = OriginController.Instance;
+#elif RAIL
+        s_controller = RailController.Instance;
+#elif DMM
+        s_controller = DmmController.Instance;
+#elif CHINA_STEAM
+        s_controller = ChinaSteamController.Instance;
+#elif WEGAME
+        s_controller = LocalizationController.Instance;
+#else
         s_controller = GogController.Instance;
 		Debug.Log("GOG_API initialized");
+#endif
     }
     
 

@@ -1,0 +1,17 @@
+using UnityEngine;
+
+/// <summary>
+/// A component of which one lives in the scene; instance is null when there is none.
+/// </summary>
+public class BehaviourSingleton<T> : MonoBehaviour where T : MonoBehaviour {
+    private static T s_instance;
+
+    public static T instance {
+        get {
+            if (!s_instance) {
+                s_instance = FindObjectOfType<T>();
+            }
+            return s_instance;
+        }
+    }
+}

@@ -1,0 +1,4 @@
+// Stand-in for the SmartLocalization plug-in: the game only names its namespace.
+namespace SmartLocalization
+{
+}
