@@ -134,7 +134,6 @@ public class LocalizedText : Text {
         var images = GetComponentsInChildren<Image>().GroupBy(i => i.name).ToDictionary(k => k.Key, v => v.First());
 
         var globalIdx = 0;
-        var matchIdx = 1;
 
         foreach (Match match in m_IconTag.Matches(localizedText)) {
             var name = match.GetStringValue(1);
@@ -157,8 +156,7 @@ public class LocalizedText : Text {
 
             m_Icons.Add(icon);
 
-            globalIdx += match.Length - matchIdx;
-            ++matchIdx;
+            globalIdx += match.Length - 1;
         }
     }
 }
