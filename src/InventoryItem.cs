@@ -1,0 +1,8 @@
+public class InventoryItemBase : BalanceObject {
+}
+
+public class InventoryItem : InventoryItemBase {
+}
+
+public class InventoryItemFurniture : InventoryItemBase {
+}
