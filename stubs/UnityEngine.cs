@@ -690,6 +690,11 @@ namespace UnityEngine
 
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
+            if (!owner.gameObject.activeInHierarchy)
+            {
+                Debug.LogError("Coroutine couldn't be started because the game object '" + owner.name + "' is inactive!");
+                return null;
+            }
             var c = new Coroutine { m_Owner = owner };
             c.m_Stack.Push(routine);
             lock (s_Coroutines) s_Coroutines.Add(c);

@@ -163,8 +163,8 @@ public class NpcActionTests : EngineTest
     [Fact]
     public void BrokenDoorShutsAndDarkensAfterItsDelayAndFullAccessOpensTheFlat()
     {
-        var zone = Add<DarkZone>("Zone");
-        zone.gameObject.SetActive(false);
+        var zone = Add<DarkZone>("Zone", z => z.Shade = new GameObject("Shade"));
+        zone.Shade.SetActive(false);
         var door = Add<Door>("Door", d => { d.DarkZone = zone; d.CloseDelay = 0.1f; });
         var flat = Add<Apartment>("Flat", f => f.Doors = new[] { door });
         var npc = Roomer(flat);
@@ -174,10 +174,10 @@ public class NpcActionTests : EngineTest
         Assert.True(door.Opened);
         Host.Frame();
         Assert.True(door.Opened);
-        Assert.False(zone.gameObject.activeSelf);
+        Assert.False(zone.Shade.activeSelf);
         for (var i = 0; i < 6; i++) Host.Frame();
         Assert.False(door.Opened);
-        Assert.True(zone.gameObject.activeSelf);
+        Assert.True(zone.Shade.activeSelf);
 
         Run(new NPCFullaccess(), npc);
         Assert.True(flat.FullAccess && flat.Access && door.FullPermission);
