@@ -1,5 +1,7 @@
 public class Quest : BalanceObject {
     public bool ShowInLog = true;
+    // Quests with the same id share a group in the log; empty for none.
+    public string GroupId = string.Empty;
 
     public QuestCondition[] Conditions = new QuestCondition[0];
 }

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class Book : BehaviourSingleton<Book> {
+    public GameObject EconomicsPage;
+
+    public void OpenEconomicsPage() {
+        EconomicsPage.SetActive(true);
+    }
+}
