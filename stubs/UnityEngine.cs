@@ -91,7 +91,7 @@ namespace UnityEngine
                 if (pair.Key is Behaviour) ((Behaviour)pair.Value).m_Enabled = ((Behaviour)pair.Key).m_Enabled;
             }
             copy.transform.SetParent(source.transform.parent, false);
-            copy.Activate(true);
+            if (copy.activeInHierarchy) copy.Activate(true);
             return copy;
         }
 
@@ -295,7 +295,7 @@ namespace UnityEngine
         internal override void OnDestroyObject()
         {
             foreach (var child in transform.m_Children.ToList()) child.gameObject.OnDestroyObject();
-            foreach (var c in m_Components.ToList()) c.OnDestroyObject();
+            foreach (var c in m_Components.OrderBy(c => c is Transform).ToList()) c.OnDestroyObject();
             if (transform.m_Parent != null) transform.m_Parent.m_Children.Remove(transform);
             base.OnDestroyObject();
         }
