@@ -30,15 +30,17 @@ public static class Player
 
         LoadAssets();
         Host.RegisterScene("MainMenu", () => Console.WriteLine("Scene loaded: MainMenu"));
-        var logos = BuildFirstScene();
+        // The store controllers start before the scene's objects, as the game's script order has them.
         Host.RunInitializeOnLoadMethods();
+        var logos = BuildFirstScene();
 
         var shown = new Dictionary<GameObject, int>();
-        while (SceneManager.GetActiveScene().name != "MainMenu" && Host.frameCount < 10000)
+        while (SceneManager.GetActiveScene().name != "MainMenu" && !Host.quitRequested && Host.frameCount < 10000)
         {
             Host.Frame();
-            // The animation system: each animation that is showing ends after its frames.
-            foreach (var logo in logos.Logos.Select(l => l.Logo).Concat(new[] { logos.LoadNotice }).Where(g => g && g.activeInHierarchy))
+            // The animation system: each animation that is showing ends after its frames; the load
+            // notice shows once its animator is enabled.
+            foreach (var logo in logos.Logos.Select(l => l.Logo).Concat(new[] { logos.LoadNotice }.Where(n => n && n.GetComponent<Animator>().enabled)).Where(g => g && g.activeInHierarchy))
             {
                 int frames;
                 shown.TryGetValue(logo, out frames);
@@ -54,7 +56,7 @@ public static class Player
                 }
             }
         }
-        Host.Frame();
+        if (!Host.quitRequested) Host.Frame();
         // As the player does on quit, the process ends with the save writer thread still waiting.
         Environment.Exit(0);
         return 0;
@@ -117,7 +119,7 @@ public static class Player
             new LogoController.LogoById { Logo = Child(logos.gameObject, "StudioLogo") },
             new LogoController.LogoById { Id = "store", Logo = Child(logos.gameObject, "StoreLogo") }
         };
-        logos.Logos.Concat(new[] { new LogoController.LogoById { Logo = logos.LoadNotice } }).Modify(l => l.Logo.SetActive(false));
+        logos.Logos.Modify(l => l.Logo.SetActive(false));
 
         foreach (var root in new[] { localization.gameObject, saveLoad.gameObject, logos.gameObject })
         {

@@ -60,7 +60,7 @@ namespace rail
     {
         public const ulong DlcId = 2000201UL;
         public const string DlcName = "DLC";
-        public static readonly string StorageFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "rail", "storage");
+        public static readonly string StorageFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "rail", "storage");
         public static List<string> StoredAchievements = new List<string>();
         public static List<ulong> ShownStoreWindows = new List<ulong>();
         internal static bool s_Owned, s_Installed;
