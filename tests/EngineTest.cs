@@ -50,6 +50,19 @@ public abstract class EngineTest : IDisposable
     }
 
     /// <summary>
+    /// The save code as a fresh player process has it, with that store controller: its statics
+    /// set up again (an initializer does not run twice through TypeInitializer.Invoke, so its code
+    /// is called through its pointer).
+    /// </summary>
+    protected static void FreshStart(IServiceController controller)
+    {
+        ServicesController.s_controller = controller;
+        foreach (var type in new[] { typeof(SaveLoadManager), typeof(SaveLoadManager.UserSettings) })
+            ((Action)Activator.CreateInstance(typeof(Action), null, type.TypeInitializer.MethodHandle.GetFunctionPointer()))();
+        typeof(SaveLoadManager).GetField("s_CloudSavesChecked", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+    }
+
+    /// <summary>
     /// Adds the component with its serialized values set before Awake, as a scene load does.
     /// </summary>
     protected static T Add<T>(GameObject go, Action<T> setup = null) where T : Component

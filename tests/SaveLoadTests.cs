@@ -38,13 +38,9 @@ public class SaveLoadTests : EngineTest
         base.Dispose();
     }
 
-    // A fresh player process: the save code's statics are set up again. TypeInitializer.Invoke
-    // does not run an initializer twice on .NET, so its code is called through its pointer.
     static void Restart(ICloudSavesController cloud)
     {
-        ServicesController.s_controller = cloud as IServiceController;
-        foreach (var type in new[] { typeof(SaveLoadManager), typeof(SaveLoadManager.UserSettings) })
-            ((Action)Activator.CreateInstance(typeof(Action), null, type.TypeInitializer.MethodHandle.GetFunctionPointer()))();
+        FreshStart(cloud as IServiceController);
     }
 
     static SaveLoadController Controller()

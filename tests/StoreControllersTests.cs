@@ -67,14 +67,14 @@ public class StoreControllersTests : EngineTest
         Assert.Contains("a.txt", cloud.ListFiles());
 
         // A fresh process: the save writer takes Rail as its cloud.
-        typeof(SaveLoadManager).TypeInitializer.Invoke(null, null);
+        FreshStart(ServicesController.s_controller);
         var saved = false;
         saves.OnNewSave += () => saved = true;
         saves.Save();
         Assert.True(SpinWait.SpinUntil(() => { Host.Frame(); return saved && cloud.ListFiles().Any(f => f.EndsWith(".data")); }, 5000));
         // Another one without local saves: its first listing copies them down.
         Directory.Delete(Path.Combine(Home, "Documents", "Test Studio", "Test Game", "Saves"), true);
-        typeof(SaveLoadManager).GetField("s_CloudSavesChecked", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+        FreshStart(ServicesController.s_controller);
         Assert.Single(SaveLoadManager.GetSaves());
 
         Assert.False(ServicesController.IsDlcPurchased(Dlc));
