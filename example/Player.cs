@@ -56,7 +56,8 @@ public static class Player
                 }
             }
         }
-        if (!Host.quitRequested) Host.Frame();
+        if (Host.quitRequested) Console.WriteLine("The game asked to quit.");
+        else Host.Frame();
         // As the player does on quit, the process ends with the save writer thread still waiting.
         Environment.Exit(0);
         return 0;
