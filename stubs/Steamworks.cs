@@ -16,15 +16,12 @@ namespace Steamworks
     public static class SteamAPI
     {
         private static AppId_t s_RunningAppId;
-        private static bool s_Initialized;
 
         public static AppId_t RunningAppId { get { return s_RunningAppId; } }
-        public static bool Initialized { get { return s_Initialized; } }
 
         public static bool Init(AppId_t appId)
         {
             s_RunningAppId = appId;
-            s_Initialized = true;
             return true;
         }
     }

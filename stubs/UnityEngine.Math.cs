@@ -69,15 +69,6 @@ namespace UnityEngine
 
         public static Quaternion identity { get { return new Quaternion(0f, 0f, 0f, 1f); } }
 
-        /// <summary>
-        /// Rotation about the z axis by the given degrees (the game is 2D).
-        /// </summary>
-        public static Quaternion Euler(float x, float y, float z)
-        {
-            var half = z * (float)Math.PI / 360f;
-            return new Quaternion(0f, 0f, (float)Math.Sin(half), (float)Math.Cos(half));
-        }
-
         public static Quaternion Inverse(Quaternion q) { return new Quaternion(-q.x, -q.y, -q.z, q.w); }
 
         public static Quaternion operator *(Quaternion a, Quaternion b)

@@ -331,7 +331,6 @@ namespace UnityEngine.Events
         private readonly List<UnityAction<T0>> m_Listeners = new List<UnityAction<T0>>();
 
         public void AddListener(UnityAction<T0> call) { m_Listeners.Add(call); }
-        public void RemoveListener(UnityAction<T0> call) { m_Listeners.Remove(call); }
 
         public void Invoke(T0 arg0)
         {

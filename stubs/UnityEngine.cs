@@ -351,11 +351,6 @@ namespace UnityEngine
             return Host.StartCoroutine(this, routine);
         }
 
-        public void StopAllCoroutines()
-        {
-            Host.StopCoroutines(this);
-        }
-
         internal void Activate(bool value)
         {
             if (value)
@@ -386,7 +381,7 @@ namespace UnityEngine
         }
     }
 
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         internal Transform m_Parent;
         internal readonly List<Transform> m_Children = new List<Transform>();
@@ -415,9 +410,7 @@ namespace UnityEngine
         }
 
         public Transform root { get { return m_Parent == null ? this : m_Parent.root; } }
-        public int childCount { get { return m_Children.Count; } }
         public Transform GetChild(int index) { return m_Children[index]; }
-        public IEnumerator GetEnumerator() { return m_Children.ToList().GetEnumerator(); }
 
         public Vector3 localPosition { get { return m_LocalPosition; } set { m_LocalPosition = value; } }
         public Quaternion localRotation { get { return m_LocalRotation; } set { m_LocalRotation = value; } }
