@@ -11,6 +11,9 @@ public class Door : MonoBehaviour {
 
     public void Open(Vector3 direction) {
         Opened = true;
+        if (DarkZone) {
+            DarkZone.Shade.SetActive(false);
+        }
     }
 
     /// <summary>

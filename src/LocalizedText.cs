@@ -139,6 +139,7 @@ public class LocalizedText : Text {
             var name = match.GetStringValue(1);
             if (string.IsNullOrEmpty(name) || !images.ContainsKey(name)) {
                 Debug.LogError("Can't get image with name " + name);
+                globalIdx += match.Length - 1;
                 continue;
             }
             var img = images[name];

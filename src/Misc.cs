@@ -76,14 +76,15 @@ public static class Misc {
 
     /// <summary>
     /// The nearest active point that no other NPC has as its target, so NPCs sent to the same
-    /// points spread out.
+    /// points spread out. When every active point is taken, the nearest active point.
     /// </summary>
     public static WayPoint GetNearestValid(WayPoint[] points, Vector3 position, Npc npc) {
         var taken = Resources.FindObjectsOfTypeAll<Npc>().Where(n => n != npc && n.Target != null).Select(n => n.Target).ToList();
-        return points
-            .Where(p => p.gameObject.activeInHierarchy && !taken.Contains(p.transform))
+        var active = points
+            .Where(p => p.gameObject.activeInHierarchy)
             .OrderBy(p => Vector3.Distance(p.transform.position, position))
-            .FirstOrDefault();
+            .ToList();
+        return active.FirstOrDefault(p => !taken.Contains(p.transform)) ?? active.FirstOrDefault();
     }
 
     /// <summary>

@@ -8,7 +8,7 @@ public class QuestViewLog : MonoBehaviour {
     public bool Collapsed;
 
     public void ArrowDownButtonPress() {
-        Collapsed = !Collapsed;
+        Collapsed = false;
     }
 
     void OnDestroy() {

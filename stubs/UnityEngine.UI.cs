@@ -77,7 +77,10 @@ namespace UnityEngine.UI
 
     public class Image : Graphic
     {
-        public float fillAmount { get; set; }
+        private float m_FillAmount;
+
+        // Kept within 0..1, as the engine does.
+        public float fillAmount { get { return m_FillAmount; } set { m_FillAmount = System.Math.Max(0f, System.Math.Min(1f, value)); } }
     }
 
     public struct TextGenerationSettings

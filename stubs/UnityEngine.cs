@@ -90,7 +90,6 @@ namespace UnityEngine
                 }
                 if (pair.Key is Behaviour) ((Behaviour)pair.Value).m_Enabled = ((Behaviour)pair.Key).m_Enabled;
             }
-            copy.transform.SetParent(source.transform.parent, false);
             if (copy.activeInHierarchy) copy.Activate(true);
             return copy;
         }

@@ -108,7 +108,7 @@ public class LocalizationTests : EngineTest
         var y = Child(text.gameObject, "y").AddComponent<Image>();
         var z = Child(text.gameObject, "z").AddComponent<Image>();
         text.fontSize = 10;
-        text.text = "a<icon name=\"x\"/>b<icon name=\"y\" />c<icon name=\"z\"/><icon name=\"q\"/>";
+        text.text = "a<icon name=\"x\"/>b<icon name=\"y\" />c<icon name=\"q\"/><icon name=\"z\"/>";
         Host.Frame();
 
         Assert.Equal("a@b@c@@", text.text);
@@ -116,9 +116,10 @@ public class LocalizationTests : EngineTest
         Assert.Equal(new Vector2(20f, 10f), box.sizeDelta);
         Assert.Equal(new Vector2(21f, 6f), box.anchoredPosition);
         Assert.Equal(new Vector2(35f, 5f), y.rectTransform.anchoredPosition);
-        Assert.Equal(new Vector2(55f, 5f), z.rectTransform.anchoredPosition);
-        var glyph = text.m_Mesh.m_Vertices.Skip(20).Take(4).Select(v => v.position).Distinct();
-        Assert.Equal(new[] { new Vector3(50f, 10f, 0f) }, glyph);
+        // An unknown icon still stands as a glyph, so the next one takes the glyph after it.
+        Assert.Equal(new Vector2(65f, 5f), z.rectTransform.anchoredPosition);
+        var glyph = text.m_Mesh.m_Vertices.Skip(24).Take(4).Select(v => v.position).Distinct();
+        Assert.Equal(new[] { new Vector3(60f, 10f, 0f) }, glyph);
         Assert.True(Logged("Can't get image with name q"));
         Assert.False(Logged("name x"));
     }

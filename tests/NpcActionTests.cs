@@ -76,7 +76,7 @@ public class NpcActionTests : EngineTest
     }
 
     [Fact]
-    public void DeadNpcSendsRoomersToCryAtTheirOwnWaypointsAndThePoliceTakeTheBody()
+    public void DeadNpcSendsRoomersToCryAtTheirOwnWaypointsWhileAnyIsFreeAndThePoliceTakeTheBody()
     {
         var cry = Asset<NPCAction>("Cry");
         Asset<GameSettings>().m_CryAction = cry;
@@ -89,6 +89,7 @@ public class NpcActionTests : EngineTest
         var far = At<WayPoint>(dead, 1);
         var first = Roomer(flat, -2);
         var second = Roomer(flat, -3);
+        var third = Roomer(flat, -4);
 
         Run(new NPCDead(), dead);
         Assert.True(dead.Dead);
@@ -96,6 +97,8 @@ public class NpcActionTests : EngineTest
         Assert.Same(cry, second.CurrentAction);
         Assert.Same(near.transform, first.Target);
         Assert.Same(far.transform, second.Target);
+        // Every point is taken: the nearest one.
+        Assert.Same(near.transform, third.Target);
         Assert.True(condition.Done);
         Assert.True(dead.gameObject.activeSelf);
 
@@ -161,10 +164,9 @@ public class NpcActionTests : EngineTest
     }
 
     [Fact]
-    public void BrokenDoorShutsAndDarkensAfterItsDelayAndFullAccessOpensTheFlat()
+    public void BrokenDoorLightsTheFlatThenShutsAndDarkensAfterItsDelayAndFullAccessOpensTheFlat()
     {
         var zone = Add<DarkZone>("Zone", z => z.Shade = new GameObject("Shade"));
-        zone.Shade.SetActive(false);
         var door = Add<Door>("Door", d => { d.DarkZone = zone; d.CloseDelay = 0.1f; });
         var flat = Add<Apartment>("Flat", f => f.Doors = new[] { door });
         var npc = Roomer(flat);
@@ -172,6 +174,7 @@ public class NpcActionTests : EngineTest
 
         Run(new NPCBreakDoor(), npc);
         Assert.True(door.Opened);
+        Assert.False(zone.Shade.activeSelf);
         Host.Frame();
         Assert.True(door.Opened);
         Assert.False(zone.Shade.activeSelf);

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -76,6 +77,20 @@ public class SmallJobsTests : EngineTest
         Assert.Equal(new[] { shown }, view.Quests);
         view.Collapsed = true;
         log.TryExpandLogView(shown);
+        log.TryExpandLogView(shown);
+        Assert.False(view.Collapsed);
+
+        // The log follows the quests: a view for a new quest, none left for a removed one.
+        var quests = QuestManager.instance.activeQuests;
+        var added = Quest("");
+        quests.Add(added);
+        quests.Remove(hidden);
+        Host.Frame();
+        Assert.Equal(new[] { shown, added }, log.GetComponentsInChildren<QuestViewLog>(true).SelectMany(v => v.Quests));
+        view.Collapsed = true;
+        quests.Remove(added);
+        Host.Frame();
+        Assert.Same(view, Assert.Single(log.GetComponentsInChildren<QuestViewLog>()));
         Assert.False(view.Collapsed);
     }
 
