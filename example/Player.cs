@@ -58,8 +58,6 @@ public static class Player
         }
         if (Host.quitRequested) Console.WriteLine("The game asked to quit.");
         else Host.Frame();
-        // As the player does on quit, the process ends with the save writer thread still waiting.
-        Environment.Exit(0);
         return 0;
     }
 

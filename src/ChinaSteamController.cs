@@ -32,6 +32,7 @@ public class ChinaSteamController : SteamController, ILocalizationController, ID
     protected override void Awake()
     {
         base.Awake();
+        s_instance = this;
         LocalizationSettings = BalanceObject.Find<LocalizationSettings>("ChinaSteamLocalizationSettings");
     }
 

@@ -17,14 +17,14 @@ public class DmmController : MonoBehaviour, IServiceController
     {
         get
         {
-            return s_instance ?? new GameObject("DmmController").AddComponent<DmmController>();
+            return s_instance ?? (s_instance = new GameObject("DmmController").AddComponent<DmmController>());
         }
     }
 
     private void Start()
     {
         // A second instance destroys itself so the check runs only once.
-        if (s_instance != null)
+        if (s_instance != null && s_instance != this)
         {
             Destroy(gameObject);
         }

@@ -32,14 +32,16 @@ public class GogController : MonoBehaviour, IAchievementsController, IDlcControl
     {
         get
         {
-            return s_instance ?? new GameObject("GogController").AddComponent<GogController>();
+            return s_instance ?? (s_instance = new GameObject("GogController").AddComponent<GogController>());
         }
     }
 
     private void Start()
     {
-        if (s_instance != null)
+        if (s_instance != null && s_instance != this)
         {
+            // Galaxy belongs to the first controller: this one neither pumps nor shuts it down.
+            m_Init = false;
             Destroy(gameObject);
             return;
         }
@@ -144,9 +146,7 @@ public class GogController : MonoBehaviour, IAchievementsController, IDlcControl
                 && !m_Ids.Contains(id)).Modify(id => m_Ids.Add(id));
             GalaxyInstance.Stats().RequestUserStatsAndAchievements();
 
-            // Aggregate throws on an empty list. Here the list cannot be empty, because the guard
-            // above fails when the id is null or empty.
-            Debug.Log("Try unlock GOG achievements: " + m_Ids.Aggregate((s, id) => s + " " + id).Trim());
+            Debug.Log("Try unlock GOG achievements: " + m_Ids.Aggregate(string.Empty, (s, id) => s + " " + id).Trim());
         }
     }
 

@@ -193,5 +193,6 @@ public class LanguageSettings : BalanceObject
         }
 
         m_DefaultLanguage = m_SupportedLanguages.First(l => l.Sre == langs.First()).Lang;
+        m_EnabledLanguages = null;
     }
 }

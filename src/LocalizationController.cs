@@ -18,13 +18,13 @@ public class LocalizationController : MonoBehaviour, ILocalizationController, IS
     {
         get
         {
-            return s_Instance ?? new GameObject("LocalizationController").AddComponent<LocalizationController>();
+            return s_Instance ?? (s_Instance = new GameObject("LocalizationController").AddComponent<LocalizationController>());
         }
     }
 
     private void Start()
     {
-        if (s_Instance != null)
+        if (s_Instance != null && s_Instance != this)
         {
             Destroy(gameObject);
         }

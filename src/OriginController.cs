@@ -25,7 +25,7 @@ public class OriginController : MonoBehaviour, IAchievementsController, IService
     {
         get
         {
-            return s_instance ?? new GameObject("OriginController").AddComponent<OriginController>();
+            return s_instance ?? (s_instance = new GameObject("OriginController").AddComponent<OriginController>());
         }
     }
 
@@ -38,7 +38,7 @@ public class OriginController : MonoBehaviour, IAchievementsController, IService
 
     private void Start()
     {
-        if (s_instance != null)
+        if (s_instance != null && s_instance != this)
         {
             Destroy(gameObject);
             return;
@@ -70,6 +70,11 @@ public class OriginController : MonoBehaviour, IAchievementsController, IService
 
 	private void Update ()
     {
+        // A duplicate that stood down in Start has no SDK.
+        if (m_SDK == null)
+        {
+            return;
+        }
         // While ids are queued, one grant is attempted at a time; the flag below keeps requests
         // from overlapping.
         if (m_Achievement.Count > 0)
@@ -87,6 +92,10 @@ public class OriginController : MonoBehaviour, IAchievementsController, IService
 
     private void OnDestroy()
     {
+        if (m_SDK == null)
+        {
+            return;
+        }
     	Debug.Log("Origin SDK Shutting Down.");
         m_SDK.Shutdown();
         m_SDK = null;

@@ -35,13 +35,13 @@ public class RailController : MonoBehaviour, IAchievementsController, ICloudSave
     {
         get
         {
-            return s_Instance ?? new GameObject("RailController").AddComponent<RailController>();
+            return s_Instance ?? (s_Instance = new GameObject("RailController").AddComponent<RailController>());
         }
     }
 
     private void Start()
     {
-        if (s_Instance != null)
+        if (s_Instance != null && s_Instance != this)
         {
             Destroy(gameObject);
         }
@@ -106,6 +106,7 @@ public class RailController : MonoBehaviour, IAchievementsController, ICloudSave
         if (!rail_api.RailInitialize())
         {
             Application.Quit();
+            return;
         }
 
         m_Factory = rail_api.RailFactory();

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Runtime.Serialization;
@@ -80,8 +81,9 @@ public class SaveLoadData
                     Valid = VALID_VERSIONS.Contains(version);
 
                     // The data file is looked up beside the .bin, so a folder copied or synced
-                    // elsewhere still resolves.
-                    file = Path.GetDirectoryName(_path) + "/" + Path.GetFileName(file);
+                    // elsewhere still resolves. The folder is written as the listing gave it, so
+                    // the path matches the listed files.
+                    file = _path.Substring(0, _path.Length - Path.GetFileName(_path).Length) + Path.GetFileName(file);
                 }
             }
         }
@@ -136,8 +138,10 @@ public class SaveLoadData
     {
         float currentVersion = 0;
         float validVersion = 0;
-        // Versions compare as floats, so "2.10" parses as 2.1 and ranks below "2.5".
-        if (!Single.TryParse(VERSION, out currentVersion) || !Single.TryParse(valid, out validVersion))
+        // Versions compare as floats, so "2.10" parses as 2.1 and ranks below "2.5". They are
+        // written with a dot whatever the system's culture.
+        if (!Single.TryParse(VERSION, NumberStyles.Float, CultureInfo.InvariantCulture, out currentVersion)
+            || !Single.TryParse(valid, NumberStyles.Float, CultureInfo.InvariantCulture, out validVersion))
         {
             return false;
         }

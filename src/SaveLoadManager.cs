@@ -56,8 +56,8 @@ public static class SaveLoadManager
     /// </summary>
     private static IEnumerable<SaveLoadHandler> GetHandlers()
     {
-        // The EndGameController is always added to the handler list even when inactive or absent;
-        // if absent, a null is appended and logged.
+        // The EndGameController is always added to the handler list even when inactive; if absent,
+        // that is logged and the other handlers go on.
         var endGameController = GameObject.FindObjectOfType<EndGameController>();
         if (!endGameController)
         {
@@ -68,6 +68,7 @@ public static class SaveLoadManager
         return Resources.FindObjectsOfTypeAll<MonoBehaviour>()
             .Where(b => (b is SaveLoadHandler) && b.gameObject.scene.rootCount > 0)
             .Select(b => b as SaveLoadHandler).Append(endGameController)
+            .Where(h => h != null)
             .Distinct();
     }
 
@@ -112,13 +113,11 @@ public static class SaveLoadManager
         {
             if (File.Exists(m_GameSettingsFile))
             {
-                StreamReader reader = new StreamReader(m_GameSettingsFile);
-                fsData data = fsJsonParser.Parse(reader.ReadToEnd());
+                fsData data = fsJsonParser.Parse(File.ReadAllText(m_GameSettingsFile));
                 fsSerializer serializer = new fsSerializer();
                 // Deserializes into the existing dictionary, so keys missing from the file keep
                 // the values already held.
                 serializer.TryDeserialize(data, ref gameSettings);
-                reader.Close();
             }
         }
     }
@@ -141,7 +140,8 @@ public static class SaveLoadManager
             if (h is MonoBehaviour)
             {
                 SaveLoadComponents componentsSave = (h as MonoBehaviour).GetComponent<SaveLoadComponents>();
-                if (componentsSave)
+                // A duplicate UID keeps the first handler's component data too.
+                if (componentsSave && !values.ContainsKey(h.HandlerID()))
                 {
                     var componentsData = new Queue<object>();
                     componentsSave.OnSave(componentsData);
@@ -321,8 +321,8 @@ public static class SaveLoadManager
     /// </summary>
     public static IEnumerator LoadAsync(SaveLoadData meta, Action<AsyncSceneLoadOperation> progressCallback = null, Action finishCallback = null)
     {
-        // If the data file is missing nothing loads and finishCallback never runs, so the load
-        // screen stays up.
+        // If the data file is missing nothing loads; finishCallback still runs, so the load
+        // screen closes.
         if (File.Exists(meta.file))
         {
             // Version and mode are set before the scene loads so scene objects see the save's
@@ -343,11 +343,9 @@ public static class SaveLoadManager
             var values = new Dictionary<string, Queue<object>>();
 
             //Deserialize saved data
-            StreamReader file = new StreamReader(meta.file);
-            fsData data = fsJsonParser.Parse(file.ReadToEnd());
+            fsData data = fsJsonParser.Parse(File.ReadAllText(meta.file));
             fsSerializer serializer = new fsSerializer();
             serializer.TryDeserialize(data, ref values);
-            file.Close();
 
             //apply loaded data to scene items
             foreach (var h in GetHandlers())
@@ -367,10 +365,10 @@ public static class SaveLoadManager
                 }
                 else Debug.LogError("Handler " + h + " have no save.");
             }
-
-            if (finishCallback != null)
-                finishCallback();
         }
+
+        if (finishCallback != null)
+            finishCallback();
         yield break;
     }
     #endregion

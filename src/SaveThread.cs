@@ -24,6 +24,8 @@ public class SaveThread
     {
         ThreadStart threadDelegate = new ThreadStart(ThreadBody);
         Thread newThread = new Thread(threadDelegate);
+        // The writer waits for tasks for as long as the game runs and does not keep it from quitting.
+        newThread.IsBackground = true;
         newThread.Start();
         m_CloudController = ServicesController.GetCloudSavesController();
     }
@@ -92,19 +94,27 @@ public class SaveThread
         string oldSavePath = oldSave != null ? oldSave.path : task.SavePath + ".bin";
         string oldFilePath = oldSave != null ? oldSave.file : task.SavePath + ".data";
 
+        // Data that cannot be serialized writes no save at all.
+        fsData data;
+        if (!m_Serializer.TrySerialize(task.Objects, out data).Succeeded)
+        {
+            Debug.LogError("Save data not serialized: " + task.SaveName);
+            return;
+        }
+
         SaveLoadData saveMeta = new SaveLoadData(task.SaveName, oldFilePath, task.Screenshot, task.Mode, BalanceSingleton<ChaptersSettings>.instance.CurrentChapter);
         BinaryFormatter bsaveMeta = new BinaryFormatter();
         // Metadata is written before data, so a failure between the two leaves a .bin pointing at
         // old or missing data.
-        FileStream outSaveMeta = File.Create(oldSavePath);
-        bsaveMeta.Serialize(outSaveMeta, saveMeta.GetMeta());
-        outSaveMeta.Close();
+        using (FileStream outSaveMeta = File.Create(oldSavePath))
+        {
+            bsaveMeta.Serialize(outSaveMeta, saveMeta.GetMeta());
+        }
 
-        StreamWriter outSaveData = new StreamWriter(oldFilePath);
-        fsData data;
-        m_Serializer.TrySerialize(task.Objects, out data);
-        fsJsonPrinter.CompressedJson(data, outSaveData);
-        outSaveData.Close();
+        using (StreamWriter outSaveData = new StreamWriter(oldFilePath))
+        {
+            fsJsonPrinter.CompressedJson(data, outSaveData);
+        }
 
         if (m_CloudController != null)
         {

@@ -138,6 +138,7 @@ public class LocalizationTests : EngineTest
         s.Sre2Path = "Sre";
         s.ExcludedGroups = "dbg; ";
 
+        Assert.Equal(3, s.SupportedLanguages.Count);
         s.DisableLanguagesExcept(new[] { "ru", "en" });
         Assert.Equal(SystemLanguage.Russian, s.m_DefaultLanguage);
         Assert.False(Directory.Exists(Path.Combine(dir, "German")) || File.Exists(Path.Combine(dir, "German.meta")));

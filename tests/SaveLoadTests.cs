@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Runtime.Serialization.Formatters.Binary;
@@ -22,7 +23,7 @@ public class SaveLoadTests : EngineTest
         public byte[] ReadFile(string path) { return Files[path]; }
     }
 
-    static string Dir { get { return Path.Combine(Home, "Documents/Test Studio", Application.productName); } }
+    static string Dir { get { return Path.Combine(Home, "Documents", Application.companyName, Application.productName); } }
     static string Saves { get { return Dir + "/Saves"; } }
 
     public SaveLoadTests()
@@ -130,11 +131,13 @@ public class SaveLoadTests : EngineTest
         Add<QuestManager>("Quests", q => q.activeQuests.Add(quest));
         var controller = Controller();
         var door = Game("$1");
+        Add<SaveLoadGameObject>("Copy", d => { d.GetComponent<UniqueId>().UID = "door"; d.gameObject.AddComponent<SaveLoadComponents>(); });
         door.GetComponent<Animator>().enabled = false;
         door.SetActive(false);
         Object.FindObjectOfType<EndGameController>().GameEnded = true;
 
         Assert.Equal(1, Save(controller));
+        Assert.True(Logged("Handler Door and handler Copy has the same UID"));
         Assert.Contains("play", controller.AutoSave.GetComponent<Animator>().m_Triggers);
         var save = SaveLoadManager.GetSaves(Chapter.Base).Single();
         Assert.Equal("{'note':['$1'],'EndGameController':[true],'Componentsdoor':[true,true,false],'door':[false]}", File.ReadAllText(save.file).Replace('"', '\''));
@@ -182,6 +185,8 @@ public class SaveLoadTests : EngineTest
     [Fact]
     public void SavesListTakesCloudFilesOnceSkipsBadFilesAndMovesOrphans()
     {
+        // No company name: the saves folder path holds "//".
+        Application.companyName = "";
         Meta("cloud", "2.5", 0, 2);
         var cloud = Add<Cloud>("Cloud");
         cloud.Files["Saves/cloud.bin"] = File.ReadAllBytes(Saves + "/cloud.bin");
@@ -198,12 +203,18 @@ public class SaveLoadTests : EngineTest
 
         Assert.Equal(new[] { "cloud0", "old0" }, Names(Chapter.Base));
         Assert.Equal(new[] { "next0" }, Names(Chapter.BlissfulSleep));
-        Assert.True(Logged("Save file error occured: " + Saves + "/broken.bin"));
+        Assert.True(Logged("/Saves/broken.bin"));
         Assert.True(Logged("Cloud save file is outside the saves folder: ../x"));
         Assert.False(File.Exists(Dir + "/../x"));
         Assert.Equal(new[] { "Saves/c.jpg", "Saves/old.save" }, Texts("/Saves"));
         Assert.Equal(new[] { "OldSaves/c.jpg", "Saves/a.save", "Saves/b.jpg" }, Texts("/OldSaves"));
         File.Delete(Saves + "/cloud.bin");
         Assert.Equal(new[] { "old0" }, Names(Chapter.Base));
+
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("ru-RU");
+        var versionChecked = SaveLoadData.CheckSavesVersion("2.0");
+        CultureInfo.CurrentCulture = culture;
+        Assert.True(versionChecked);
     }
 }

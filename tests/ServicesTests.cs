@@ -28,7 +28,7 @@ public class ServicesTests : EngineTest
     [Fact]
     public void DispatchDropsEmptyIdsAndFallsBackWhenTheStoreLacksAPart()
     {
-        ServicesController.s_controller = DmmController.Instance;
+        ServicesController.s_controller = Add<DmmController>("Dmm");
         var installed = 0;
         System.Action raised = () => installed++;
         ServicesController.DlcInstalledEvent += raised;
@@ -51,6 +51,10 @@ public class ServicesTests : EngineTest
     {
         StartGog();
         Assert.True(Logged("GOG_API initialized"));
+        // A second controller stands down and leaves Galaxy running.
+        Add<GogController>("Second");
+        Host.Frame();
+        Assert.False(Logged("Exception"));
         ServicesController.UnlockAchievement("A B");
         Assert.True(Logged("Try unlock GOG achievements: A B"));
         Host.Frames(2);
@@ -88,6 +92,7 @@ public class ServicesTests : EngineTest
     {
         Settings<OriginController>();
         ServicesController.s_controller = OriginController.Instance;
+        Assert.Same(ServicesController.s_controller, OriginController.Instance);
         Host.Frame();
         ServicesController.UnlockAchievement("A");
         Host.Frames(340);
@@ -104,6 +109,8 @@ public class ServicesTests : EngineTest
         Settings<OriginController>();
         ServicesController.s_controller = OriginController.Instance;
         Host.Frame();
+        Add<OriginController>("Second");
+        Host.Frame();
         SDK.FailNextGrants = 1;
         ServicesController.UnlockAchievement("B");
         Host.Frames(360);
@@ -114,5 +121,6 @@ public class ServicesTests : EngineTest
 
         Object.Destroy(OriginController.Instance.gameObject);
         Assert.True(Logged("Origin SDK Shutting Down."));
+        Assert.False(Logged("NullReferenceException"));
     }
 }

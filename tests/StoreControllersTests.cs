@@ -48,8 +48,8 @@ public class StoreControllersTests : EngineTest
     public void RailStoresAchievementsFilesSavesDlcAndTitle()
     {
         var window = Window("Beholder");
+        // A scene without the end-game controller: the save goes on without it.
         Chapters();
-        Add<EndGameController>("EndGame");
         var saves = Add<SaveLoadController>("SaveLoad", s => { s.SoundMixer = s.MusicMixer = s.EnvironmentMixer = new AudioMixer(); s.AutoSave = new GameObject(); s.GameSettings = Asset<GameSettings>(); });
         ServicesController.s_controller = Add<RailController>("RailController");
         Add<LaunchedByClient>("Client");
@@ -132,6 +132,7 @@ public class StoreControllersTests : EngineTest
         Chapters();
         Settings("ChinaSteamLocalizationSettings");
         ServicesController.s_controller = ChinaSteamController.Instance;
+        Assert.Same(ServicesController.s_controller, ChinaSteamController.Instance);
         Assert.Equal(1048310u, SteamAPI.RunningAppId.m_AppId);
         Assert.True(ServicesController.IsDlcPurchased(Dlc) && ServicesController.IsDlcInstalled(Dlc));
         Assert.Equal(1f, ServicesController.GetDlcDownloadProgress(Dlc));
