@@ -16,7 +16,7 @@ public class HashChecker
 	/// <summary>
 	/// The file list is captured once, when the type initializes, before the worker thread starts.
 	/// </summary>
-	private static readonly List<string> m_Files = Enumerable.ToList(m_CurrentDir.Files());
+	private static readonly List<string> m_Files = m_CurrentDir.Files().ToList();
 	private static readonly List<string> m_ChangedFiles = new List<string>();
 	private static Thread m_Thread;
 	

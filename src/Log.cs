@@ -14,9 +14,9 @@ public class Log : BehaviourSingleton<Log> {
         // The final true is passed on to SetDataSource; each view is built or refreshed by the
         // grouped quest controller.
         ActiveQuestsList.SetDataSource<QuestViewLog, Quest>(BehaviourSingleton<QuestManager>.instance.activeQuests,
-            new Action<QuestViewLog, Quest>((questView, quest) => {
+            (questView, quest) => {
                 viewsController.CreateOrUpdateQuestView(questView, quest, quest.ShowInLog); 
-            }),
+            },
             true);
     }
 

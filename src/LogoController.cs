@@ -33,9 +33,7 @@ public class LogoController : MonoBehaviour {
 	    }
 	}
 	
-    public
-
-    void OnLogoAnimationFinished(string state) {
+    public void OnLogoAnimationFinished(string state) {
         // Only the load notice's own finish state hides it. Every finished animation moves on to
         // the next logo.
         if (state == "load_notice_finish") {

@@ -168,8 +168,7 @@ public static class SaveLoadManager
         tex.ReadPixels(new Rect(0, 0, width, height), 0, 0);
         tex.Apply();
 
-        byte[] screenshot;
-        screenshot = tex.ScaleToSize(m_TextureWidth).EncodeToJPG();
+        byte[] screenshot = tex.ScaleToSize(m_TextureWidth).EncodeToJPG();
         GameObject.Destroy(tex);
 
         var task = new SaveThread.SaveTask

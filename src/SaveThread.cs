@@ -22,8 +22,7 @@ public class SaveThread
 
     public SaveThread()
     {
-        ThreadStart threadDelegate = new ThreadStart(ThreadBody);
-        Thread newThread = new Thread(threadDelegate);
+        Thread newThread = new Thread(ThreadBody);
         // The writer waits for tasks for as long as the game runs and does not keep it from quitting.
         newThread.IsBackground = true;
         newThread.Start();
