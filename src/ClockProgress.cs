@@ -36,9 +36,9 @@ public class ClockProgress : MonoBehaviour
 			progress.fillAmount = i;
 			// Remaining time in hundredths of a second. For example, 2.345 s left gives 234, shown
 			// as "02:34".
-			var it = (int) (Mathf.Max(time*(1f - i), 0f)*100f);
-			int sec = it/100;
-			int dsec = it%100;
+			var hundredths = (int) (Mathf.Max(time*(1f - i), 0f)*100f);
+			int sec = hundredths/100;
+			int dsec = hundredths%100;
 			text.text = sec.ToString("00") + ":" + dsec.ToString("00");
 			yield return 0;
 		}

@@ -127,7 +127,7 @@ public class ServicesController
     /// </summary>
     private static void CheckControllerTypeAndApply<T>(Action<T> applyIfCasted, Action applyElse = null) where T : class
     {
-        Func<T, object> Func = c =>
+        Func<T, object> applyIfCastedFunc = c =>
             {
                 if (applyIfCasted != null)
                 {
@@ -135,7 +135,7 @@ public class ServicesController
                 }
                 return null;
             };
-        Func<object> Func2 = delegate 
+        Func<object> applyElseFunc = delegate 
             {
                 if (applyElse != null)
                 {
@@ -143,7 +143,7 @@ public class ServicesController
                 }
                 return null;
             };
-        CheckControllerTypeAndApply(Func, Func2);
+        CheckControllerTypeAndApply(applyIfCastedFunc, applyElseFunc);
     }
 
     private static TResult CheckControllerTypeAndApply<T, TResult>(Func<T, TResult> applyIfCasted, Func<TResult> applyElse = null) where T : class
