@@ -1,13 +1,10 @@
 using System;
 using UnityEngine;
 
-using Type = System.Type;
-using SpinePropertyAttribute = UnityEngine.PropertyAttribute;
-
 /// <summary>
 /// Carries two plain string settings for a skin field, both empty by default.
 /// </summary>
-public class SpineSkin : SpinePropertyAttribute
+public class SpineSkin : PropertyAttribute
 {
 	public string startsWith = string.Empty;
 	public string dataField = string.Empty;
@@ -19,7 +16,7 @@ public class SpineSkin : SpinePropertyAttribute
 	}
 }
 
-public class SpineAnimation : SpinePropertyAttribute
+public class SpineAnimation : PropertyAttribute
 {
 	public string startsWith = string.Empty;
 	public string dataField = string.Empty;
@@ -34,7 +31,7 @@ public class SpineAnimation : SpinePropertyAttribute
 /// <summary>
 /// Takes no settings; only its presence on a field counts.
 /// </summary>
-public class SpineAtlasRegion : SpinePropertyAttribute
+public class SpineAtlasRegion : PropertyAttribute
 {
 	public SpineAtlasRegion()
 	{
